@@ -208,7 +208,7 @@ namespace DataGridComboBoxColumn
                     string newText;
                     // Yes/no mode always writes "True" or "False" whatever the labels are, with -1
                     // giving "False". A fixed list writes the shown text. Bound mode writes the
-                    // selected row's display member, or an empty string when nothing is selected.
+                    // selected row's value member, or an empty string when nothing is selected.
                     if (StaticArray) 
                         if (Boolean)
                             newText = comboBox.SelectedIndex == 1 ? "True" : "False";
@@ -221,8 +221,8 @@ namespace DataGridComboBoxColumn
                         {
                             // get the row container of the selected item
                             DataRowView rowContainer = (DataRowView)comboBox.SelectedItem;
-                            // now get the display member from the row container
-                            newText = (string)rowContainer.Row[comboBox.DisplayMember];
+                            // now get the value member from the row container
+                            newText = rowContainer.Row[comboBox.ValueMember].ToString();
                         }
                     // put the object back to the base column
                     try
@@ -247,7 +247,6 @@ namespace DataGridComboBoxColumn
         private void ComboBox_Leave(object sender, EventArgs e)
         {
             ComboBox.Hide();
-            comboAtRow = -1;
         }
     }
 }
