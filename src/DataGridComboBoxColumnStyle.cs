@@ -70,14 +70,15 @@ namespace DataGridComboBoxColumn
         protected override void Edit(System.Windows.Forms.CurrencyManager source,
             int rowNum, Rectangle bounds, bool readOnly, string instantText, bool cellIsVisible)
         {
-            // The base edit loads the cell text into TextBox, which is read below to preselect an
-            // entry.
+            // The row is marked first, so that the base edit loads the cell's display text into
+            // TextBox, which is read below to preselect an entry.
+            if (!readOnly && cellIsVisible)
+                comboAtRow = rowNum;
             base.Edit(source, rowNum, bounds, readOnly, instantText, cellIsVisible);
 
             if (!readOnly && cellIsVisible) // show ComboBox
             {
                 ComboBox.Show();
-                comboAtRow = rowNum;
                 // to position the combo box correctly
                 comboBox.Parent = this.TextBox.Parent;
                 // get cell's bounds
@@ -227,15 +228,14 @@ namespace DataGridComboBoxColumn
                     // put the object back to the base column
                     try
                     {
-                        // Any exception from storing the value is discarded, so the list is still
-                        // hidden and the base commit still runs.
+                        // A value that cannot be stored fails the commit and leaves the list up.
                         this.SetColumnValueAtRow(dataSource, rowNum, newText);
                     }
-                    catch { }
+                    catch { return false; }
                 }
             
-                // Hiding and resetting happen on every commit, even for a row that did not show
-                // the list.
+                // Hiding and resetting happen on every commit that did not fail, even for a row
+                // that did not show the list.
                 ComboBox.Hide();
                 comboAtRow = -1;
                 return base.Commit(dataSource, rowNum);

@@ -169,6 +169,8 @@ namespace Tests
             grid = Show(codes, column);
             grid.CurrentCell = new DataGridCell(0, 0);
             Assert.Equal(DBNull.Value, grid[0, 0]);
+            grid.EndEdit(column, 0, false);
+            Assert.True(column.ComboBox.Visible);
         }
 
         [Fact]
