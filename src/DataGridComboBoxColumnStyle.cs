@@ -66,7 +66,7 @@ namespace DataGridComboBoxColumn
             }
         }
 
-        // a few DataGrdTextBoxColumn properties that are not visible, but are necessary
+        // a few DataGridTextBoxColumn properties that are not visible, but are necessary
         protected override void Edit(System.Windows.Forms.CurrencyManager source,
             int rowNum, Rectangle bounds, bool readOnly, string instantText, bool cellIsVisible)
         {
@@ -82,8 +82,8 @@ namespace DataGridComboBoxColumn
                 // to position the combo box correctly
                 comboBox.Parent = this.TextBox.Parent;
                 // get cell's bounds
-                Rectangle bounds1 = this.DataGridTableStyle.DataGrid.GetCurrentCellBounds();
-                comboBox.Location = bounds1.Location;
+                Rectangle cellBounds = this.DataGridTableStyle.DataGrid.GetCurrentCellBounds();
+                comboBox.Location = cellBounds.Location;
                 comboBox.Size = new Size(this.TextBox.Size.Width, comboBox.Size.Height);
 
                 // In yes/no mode any text other than the second item selects index 0, so a blank
